@@ -41,7 +41,7 @@ namespace SELTANIA.RMaxicode
 			if (imagePath.CompareTo("")!=0) {FileInfo fi=new FileInfo(imagePath); if (!fi.Exists) imagePath="";}
 			cleanupFolder();
 			if (imagePath.CompareTo("")==0) imageFile="seltania"+random.Next(100000)+".gif";
-			imagePath=imageFile; if (localImageDirectory.CompareTo("")!=0) imagePath=localImageDirectory+"\\"+imagePath;
+			imagePath=imageFile; if (localImageDirectory.CompareTo("")!=0) imagePath=Path.Combine(localImageDirectory,imagePath);
 			FileInfo fi2=new FileInfo(imagePath);
 			maxicode.Size.Width=(int)Width.Value;
 			maxicode.Size.Height=(int)Height.Value;
