@@ -59,6 +59,7 @@ namespace SELTANIA.RMaxicode
 				if (t!=cur) d.Add(t<2?63:58+t); if (t<2) cur=t; d.Add(v); break;
 			}
 			int mode=zipCode==""?4:zipCode.All(char.IsDigit)?2:3;	long.TryParse(country,out c);	long.TryParse(serviceClass,out s);
+			if (d.Count>(mode==4?93:84)) throw new ArgumentException("Data exceeds the symbol's capacity");
 			if (mode==2) p=long.Parse(zipCode)|(long)zipCode.Length<<30;
 			if (mode==3) foreach (char ch in zipCode.ToUpper().PadRight(6).Substring(0,6)) p=p<<6|sets[0].IndexOf(ch);
 			long primary=mode|p<<4|c<<40|s<<50;

@@ -10,7 +10,7 @@ namespace SELTANIA.RMaxicode
 	public class RMaxicodeWebControl : System.Web.UI.WebControls.WebControl
 	{
 		RMaxicode maxicode=new RMaxicode();		String imageFile="";	String imagePath="";	String localImageDirectory="";	String imageHtmlPrefix="";
-		Random random=new Random();	int imageRetainTime=30;
+		Random random=new Random(Guid.NewGuid().GetHashCode());	int imageRetainTime=30;
 		public RMaxicodeWebControl() {}
 		public RMaxicode getMaxicode() {return maxicode;}
 		[System.ComponentModel.Category("Data"),System.ComponentModel.Description("Data to encode")] 
@@ -47,7 +47,7 @@ namespace SELTANIA.RMaxicode
 			maxicode.Size.Height=(int)Height.Value;
 			Console.WriteLine(fi2.FullName);
 			maxicode.saveToFile(fi2.FullName,"GIF");
-			String path=fi2.FullName;
+			String path=imageFile;
 			if (imageHtmlPrefix.CompareTo("")!=0) path=imageHtmlPrefix+imageFile;			
 			String name="<img src=\""+path+"\" ";
 			name+=" />";		  

@@ -26,13 +26,17 @@ public class Tests
 	public void StructuredAppend() {Assert.Equal("\uFFFCJPart two",draw(new RMaxicodeControl{NumberOfCodes=3,PositionOfCode=2,Data="Part two"}));}
 
 	[Fact]
-	public void ControlCutsDataAtCapacity() {Assert.Equal(new String('A',93),draw(new RMaxicodeControl{Data=new String('A',100)}));}
+	public void ControlRejectsDataOverCapacity()
+	{
+		Assert.Equal(new String('A',93),draw(new RMaxicodeControl{Data=new String('A',93)}));	Assert.Throws<ArgumentException>(()=>draw(new RMaxicodeControl{Data=new String('A',94)}));
+		Assert.Throws<ArgumentException>(()=>draw(new RMaxicodeControl{ZipCode="1",Data=new String('A',85)}));
+	}
 
 	[Fact]
 	public void WebControlWritesImageAndTag()
 	{
 		RMaxicodeWebControl c=new RMaxicodeWebControl{LocalImageDirectory=folder(),ImageHTMLPrefix="images/",Data="Web 42"};	String html=render(c);
-		Assert.Equal("<img src=\"images/"+c.ImageFile+"\"  />",html);	Assert.Equal("Web 42",decode(new Bitmap(Path.Combine(c.LocalImageDirectory,c.ImageFile))));
+		Assert.Equal("<img src=\"images/"+c.ImageFile+"\"  />",html);	c.ImageHTMLPrefix="";	Assert.Equal("<img src=\""+c.ImageFile+"\"  />",render(c));	Assert.Equal("Web 42",decode(new Bitmap(Path.Combine(c.LocalImageDirectory,c.ImageFile))));
 	}
 
 	[Fact]
