@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace SELTANIA.RMaxicode
