@@ -49,9 +49,7 @@ namespace SELTANIA.RMaxicode
 			maxicode.saveToFile(fi2.FullName,"GIF");
 			String path=imageFile;
 			if (imageHtmlPrefix.CompareTo("")!=0) path=imageHtmlPrefix+imageFile;			
-			String name="<img src=\""+path+"\" ";
-			name+=" />";		  
-			writer.Write(name);
+			writer.Write("<img src=\""+path+"\"  />");
 		}
 		void cleanupFolder()
 		{
